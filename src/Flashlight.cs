@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class Flashlight : MonoBehaviour {
+	public Transform followPoint;
+	public float followStrength;
+	public Transform lisaHeadBone;
+
+	float raycastTimer;
+	float raycastTime;
+	RaycastHit hit;
+
+	Transform cam;
+
+	bool playerGrabbed;
+
+	void Awake() {
+		cam = Camera.main.transform;
+		raycastTimer = raycastTime;
+		hit = new RaycastHit();
+	}
+
+	void LateUpdate() {
+		if (!playerGrabbed) {
+			// The raycast has no max distance.
+			Physics.Raycast(cam.position, cam.forward, out hit);
+
+			transform.position = followPoint.position;
+			Vector3 targetLook = Vector3.Normalize(hit.point - transform.position);
+			Quaternion toRot = Quaternion.LookRotation(targetLook);
+			// followStrength is the fraction of the remaining angle closed each frame, and 1 snaps
+			// instantly.
+			transform.rotation = Quaternion.Slerp(transform.rotation, toRot, followStrength);
+		} else {
+
+		}
+		
+	}
+
+	public void shineOnLisa() {
+		playerGrabbed = true;
+
+		// Once parented to the camera the light matches the view exactly, and LateUpdate stops
+		// steering it.
+		transform.parent = cam;
+		transform.localPosition = Vector3.zero;
+		transform.localEulerAngles = Vector3.zero;
+
+		GetComponent<Light>().intensity = 4f;
+	}
+
+
+}
