@@ -21,11 +21,11 @@ public class Flashlight : MonoBehaviour {
 
 	void LateUpdate() {
 		if (!playerGrabbed) {
-			// The raycast has no max distance.
-			Physics.Raycast(cam.position, cam.forward, out hit);
+			// The raycast has no max distance; with nothing hit, the light aims along the view.
+			bool hitSomething = Physics.Raycast(cam.position, cam.forward, out hit);
 
 			transform.position = followPoint.position;
-			Vector3 targetLook = Vector3.Normalize(hit.point - transform.position);
+			Vector3 targetLook = hitSomething ? Vector3.Normalize(hit.point - transform.position) : cam.forward;
 			Quaternion toRot = Quaternion.LookRotation(targetLook);
 			// followStrength is the fraction of the remaining angle closed each frame, and 1 snaps
 			// instantly.

@@ -29,6 +29,9 @@ public class PropTests {
 		Engine.run(2f);
 		Assert.Equal(s.flashlight.followPoint.position, s.flashlight.transform.position);
 		Assert.Equal(1f, dot(target, s.flashlight.transform.forward), 4);
+		s.wall.enabled = false;
+		Engine.run(2f);
+		Assert.Equal(1f, dot(s.cam.transform.forward, s.flashlight.transform.forward), 4);
 	}
 
 	static float dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
