@@ -50,8 +50,8 @@ public class ExtraPlayerBehavior : MonoBehaviour {
 	DepthOfField dof;
 	CharacterController charController;
 	float defaultFOV;
-	float currentFire1;
-	float lastFire1;
+	float flashlightInput;
+	float lastFlashlightInput;
 	Vector3 defCamParentPos;
 	float tiltTimer;
 	bool tilt, zoom, toggleFlashlight;
@@ -102,17 +102,17 @@ public class ExtraPlayerBehavior : MonoBehaviour {
 				zoom = false;
 			}
 
-			currentFire1 = rewired.GetAxis(FLASHLIGHT);
+			flashlightInput = rewired.GetAxis(FLASHLIGHT);
 
 			// This is a rising-edge check against 0.2, so holding the button toggles the light
 			// only once.
-			if (currentFire1 > 0.2f && lastFire1 < 0.2f) {
+			if (flashlightInput > 0.2f && lastFlashlightInput < 0.2f) {
 				toggleFlashlight = true;
 			} else {
 				toggleFlashlight = false;
 			}
 
-			lastFire1 = currentFire1;
+			lastFlashlightInput = flashlightInput;
 
 			horVal = rewired.GetAxis(MOVE_HORIZONTAL);
 			// Only positive horizontal input leans.
@@ -155,7 +155,7 @@ public class ExtraPlayerBehavior : MonoBehaviour {
 		}
 
 		if (!isGrabbed) {
-			Vector3 localPos = Vector3.zero;
+			Vector3 localAngles = Vector3.zero;
 			float ratio = 0f;
 			// Below 0.65 input, the lean is capped at half. For example, with tiltTime 0.4 the
 			// timer stops at 0.2, giving ratio 0.5.
@@ -187,9 +187,9 @@ public class ExtraPlayerBehavior : MonoBehaviour {
 
 			camParent.localPosition = Vector3.Lerp(defCamParentPos, tiltPos, ratio);
 
-			localPos = camParent.localEulerAngles;
-			localPos.z = Mathf.Lerp(0f, tiltRotate, ratio);
-			camParent.localEulerAngles = localPos;
+			localAngles = camParent.localEulerAngles;
+			localAngles.z = Mathf.Lerp(0f, tiltRotate, ratio);
+			camParent.localEulerAngles = localAngles;
 		}
 
 
