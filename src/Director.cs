@@ -48,7 +48,7 @@ public class Director : MonoBehaviour {
 	bool paused;
 	public bool disablePausing;
 	bool playerGrabbed;
-	float[] numbers;
+	float[] snapshotWeights;
 	Coroutine c_pause;
 	Player rewired;
 
@@ -94,7 +94,7 @@ public class Director : MonoBehaviour {
 		creditsScreen.SetFloat(_alpha, 0f);
 		creditsScreen.color = color;
 
-		numbers = new float[3];
+		snapshotWeights = new float[3];
 		rewired = ReInput.players.GetPlayer(0);
 	}
 
@@ -105,11 +105,11 @@ public class Director : MonoBehaviour {
 			StartCoroutine(tempDisablePausing(5f));
 		}
 
-		numbers[0] = 0f;
-		numbers[1] = 1f;
-		numbers[2] = 0f;
+		snapshotWeights[0] = 0f;
+		snapshotWeights[1] = 1f;
+		snapshotWeights[2] = 0f;
 		// Weights {0, 1, 0} blend fully into snapshot 1 over 2 seconds.
-		mixer.TransitionToSnapshots(snapshots, numbers, 2.0f);
+		mixer.TransitionToSnapshots(snapshots, snapshotWeights, 2.0f);
 	}
 
 	void Update() {
@@ -299,11 +299,11 @@ public class Director : MonoBehaviour {
 
 		bgPause.clip = clipPause;
 		bgPause.Play();
-		numbers[0] = 0f;
-		numbers[1] = 0f;
-		numbers[2] = 1f;
+		snapshotWeights[0] = 0f;
+		snapshotWeights[1] = 0f;
+		snapshotWeights[2] = 1f;
 		// A transition time of 0 switches to the pause snapshot at once.
-		mixer.TransitionToSnapshots(snapshots, numbers, 0f);
+		mixer.TransitionToSnapshots(snapshots, snapshotWeights, 0f);
 
 		float timer = menuFadeTime;
 
@@ -338,15 +338,15 @@ public class Director : MonoBehaviour {
 		bgPause.clip = clipUnPause;
 		bgPause.Play();
 		if (playerGrabbed) {
-			numbers[0] = 1f;
-			numbers[1] = 0f;
-			numbers[2] = 0f;
+			snapshotWeights[0] = 1f;
+			snapshotWeights[1] = 0f;
+			snapshotWeights[2] = 0f;
 		} else {
-			numbers[0] = 0f;
-			numbers[1] = 1f;
-			numbers[2] = 0f;
+			snapshotWeights[0] = 0f;
+			snapshotWeights[1] = 1f;
+			snapshotWeights[2] = 0f;
 		}
-		mixer.TransitionToSnapshots(snapshots, numbers, 0f);
+		mixer.TransitionToSnapshots(snapshots, snapshotWeights, 0f);
 
 		float timer = menuFadeTime;
 

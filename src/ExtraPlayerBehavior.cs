@@ -215,8 +215,8 @@ public class ExtraPlayerBehavior : MonoBehaviour {
 		bgSound.volume = 0.8f;
 		bgSound.Play();
 
-		float[] num = {0f, 1f};
-		mixer.TransitionToSnapshots(snapshots, num, 0f);
+		float[] snapshotWeights = {0f, 1f};
+		mixer.TransitionToSnapshots(snapshots, snapshotWeights, 0f);
 
 		camParent.localPosition = defCamParentPos;
 	}
