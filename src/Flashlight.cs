@@ -16,7 +16,6 @@ public class Flashlight : MonoBehaviour {
 	void Awake() {
 		cam = Camera.main.transform;
 		raycastTimer = raycastTime;
-		hit = new RaycastHit();
 	}
 
 	void LateUpdate() {
@@ -30,10 +29,7 @@ public class Flashlight : MonoBehaviour {
 			// followStrength is the fraction of the remaining angle closed each frame, and 1 snaps
 			// instantly.
 			transform.rotation = Quaternion.Slerp(transform.rotation, toRot, followStrength);
-		} else {
-
 		}
-		
 	}
 
 	public void shineOnLisa() {
